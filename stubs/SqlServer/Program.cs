@@ -212,7 +212,10 @@ byte[] Call(string text, List<(string Name, string? Value)> values, byte done)
         for (int i = 0; i < row.Length; i++)
         {
             if (integer[i] && row[i] is long number)
-                writer.Write(new byte[] { 8 }.Concat(BitConverter.GetBytes(number)).ToArray());
+            {
+                writer.Write((byte)8);
+                writer.Write(number);
+            }
             else if (integer[i])
                 writer.Write((byte)0);
             else if (row[i] is DBNull)
