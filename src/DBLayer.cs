@@ -28,15 +28,15 @@ namespace ConnectionWebPartSample
 
             try
             {
-                // The connection and reader are closed only on the success path; if Read or Add
-                // throws, they are left for the garbage collector.
-                SqlConnection objCon = new SqlConnection(_conStrng);
+                // The connection and reader are disposed when the block is left, also when Read or
+                // Add throws.
+                using SqlConnection objCon = new SqlConnection(_conStrng);
                 objCon.Open();
 
                 // The command text is taken as a stored procedure name; it has no parameters, so
                 // the default Text command type still runs it.
                 SqlCommand objCmd = new SqlCommand("GetCustomers", objCon);
-                SqlDataReader objRdr = objCmd.ExecuteReader();
+                using SqlDataReader objRdr = objCmd.ExecuteReader();
 
                 while (objRdr.Read())
                 {
@@ -73,7 +73,7 @@ namespace ConnectionWebPartSample
 
             try
             {
-                SqlConnection objCon = new SqlConnection(_conStrng);
+                using SqlConnection objCon = new SqlConnection(_conStrng);
                 objCon.Open();
 
                 // The command runs as a text batch that calls the GetOrders procedure with a named
@@ -84,7 +84,7 @@ namespace ConnectionWebPartSample
                 // the parameter without a value.
                 objCmd.Parameters.AddWithValue("@cust_id", (object)custId ?? DBNull.Value);
 
-                SqlDataReader objRdr = objCmd.ExecuteReader();
+                using SqlDataReader objRdr = objCmd.ExecuteReader();
 
                 while (objRdr.Read())
                 {
