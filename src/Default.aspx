@@ -7,7 +7,7 @@
     protected override void OnInit(EventArgs e)
     {
         base.OnInit(e);
-        Consumer.GetMessage(Provider.ProvideIZipCode());
+        Consumer.GetMessage(Provider.ProvideMessage());
         OrdersPart.GetMessage(CustomersPart.ProvideCustomer());
         Zone.SetRenderMethodDelegate(RenderParts);
     }

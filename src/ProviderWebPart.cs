@@ -69,7 +69,7 @@ namespace ConnectionWebPartSample
         /// <returns>A refrence to the web page itself that now implements
         /// the IWebPartMessageContract interface.</returns>
         [ConnectionProvider("Message Provider", "MyWebPartProvider")]
-        public IWebPartMessageContract ProvideIZipCode()
+        public IWebPartMessageContract ProvideMessage()
         {
             // return the Contract object to the point to the Providing Web part
             return this;
