@@ -13,7 +13,7 @@ namespace ConnectionWebPartSample
         /// <summary>
         /// The Database Connection String
         /// </summary>
-        static string _conStrng = "Data Source=localhost;Initial Catalog=MyTestDB;Integrated Security=True";
+        static string _connectionString = "Data Source=localhost;Initial Catalog=MyTestDB;Integrated Security=True";
 
         /// <summary>
         /// Opens the Database connection and Gets the Customer ID and Customer Name
@@ -30,7 +30,7 @@ namespace ConnectionWebPartSample
             {
                 // The connection and reader are disposed when the block is left, also when Read or
                 // Add throws.
-                using SqlConnection objCon = new SqlConnection(_conStrng);
+                using SqlConnection objCon = new SqlConnection(_connectionString);
                 objCon.Open();
 
                 // The command text is taken as a stored procedure name; it has no parameters, so
@@ -73,7 +73,7 @@ namespace ConnectionWebPartSample
 
             try
             {
-                using SqlConnection objCon = new SqlConnection(_conStrng);
+                using SqlConnection objCon = new SqlConnection(_connectionString);
                 objCon.Open();
 
                 // The command runs as a text batch that calls the GetOrders procedure with a named
